@@ -115,7 +115,7 @@ int WritePrivateProfileStringA(const char *section, const char *key, const char 
 		kind = parse(copy, &name, &oldValue);
 		if (kind == 1)
 		{
-			// セクションの終わりまでにキーが無かったら末尾に追加
+			/* セクションの終わりまでにキーが無かったら末尾に追加 */
 			if (inSection && !written)
 			{
 				fprintf(out, "%s=%s\r\n", key, value);
