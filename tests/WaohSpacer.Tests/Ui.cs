@@ -39,14 +39,6 @@ namespace WaohSpacer.Tests
 		}
 
 		/// <summary>
-		/// メニューの項目 例: Item(form, 1, 7) は 編集 → 全て選択
-		/// </summary>
-		public static MenuItem Item(MainForm form, int menu, int item)
-		{
-			return form.Menu.MenuItems[menu].MenuItems[item];
-		}
-
-		/// <summary>
 		/// キー入力と同じ順に KeyPress を起こしてから文字を挿入します。
 		/// </summary>
 		public static void Type(EditBox box, string text)
