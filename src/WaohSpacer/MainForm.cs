@@ -45,6 +45,15 @@ namespace WaohSpacer
 			// INIファイルの保存
 			iniFile.SaveIni();
 		}
+		/// <summary>
+		/// ショートカットキーの処理
+		/// </summary>
+		protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+		{
+			// 選択が無いときは削除(&D)のショートカットが Delete キーを奪わないようにする
+			miDelete.Enabled = editBox.SelectionLength > 0;
+			return base.ProcessCmdKey(ref msg, keyData);
+		}
 
 		/// <summary>
 		/// フォームの初期化

@@ -58,6 +58,9 @@ namespace WaohSpacer.Tests
 			MenuItem undo = edit.MenuItems[0], cut = edit.MenuItems[2], copy = edit.MenuItems[3],
 				paste = edit.MenuItems[4], delete = edit.MenuItems[5], selectAll = edit.MenuItems[7];
 			Ui.Type(box, "abc");
+			// 選択が無いときの Delete キーは削除のショートカットに取られずテキストボックスに届く
+			var deleteKey = Message.Create(box.Handle, 0x100, (System.IntPtr)Keys.Delete, System.IntPtr.Zero);
+			Assert.False(box.PreProcessMessage(ref deleteKey));
 
 			Ui.Popup(edit);
 			Assert.False(cut.Enabled || copy.Enabled || delete.Enabled);
