@@ -43,7 +43,7 @@ namespace WaohSpacer
 		/// <summary>
 		/// IniBaseへのファイルパスを受け取ってインスタンスを初期化します。
 		/// </summary>
-		/// <param name="filename">INIファイルtが存在するパス</param>
+		/// <param name="filename">INIファイルが存在するパス</param>
 		public IniBase(string filename)
 		{
 			var currentDirectory = System.IO.Directory.GetCurrentDirectory();

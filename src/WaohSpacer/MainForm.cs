@@ -141,7 +141,7 @@ namespace WaohSpacer
 		/// </summary>
 		private void InitializeMenu()
 		{
-			// ファイルメニュー阿項目
+			// ファイルメニューの項目
 			miExit = new MenuItem("終了(&X)");
 			miExit.Click += (object sender, EventArgs eventArgs) =>
 			{
