@@ -7,9 +7,9 @@ using Xunit;
 namespace WaohSpacer.Tests
 {
 	/// <summary>
-	/// プログラムの仕事ごとのテスト（MainForm から操作する）
+	/// 機能ごとのテスト（MainForm から操作する）
 	/// </summary>
-	public class JobTests
+	public class MainFormTests
 	{
 		[Fact]
 		public void Start_ShowsTitleIconMenusAndDefaultSettings()
